@@ -105,7 +105,7 @@ namespace Host
             catch (Exception e) { if (!App.OnUnhandledException(e)) throw; }
         }
 
-        public string Screen()
+        string Screen()
         {
             var shown = Root.Tree(true).ToList();
             var cells = shown.OfType<Button>()
