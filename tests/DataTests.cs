@@ -3,7 +3,7 @@ using Xunit;
 public class DataTests
 {
     // rows, columns, then the 5 regions of question line q, each as 5 cell indices
-    static List<int[]> Groups(string q) =>
+    internal static List<int[]> Groups(string q) =>
         Enumerable.Range(0, 5).Select(r => Enumerable.Range(r * 5, 5).ToArray())
         .Concat(Enumerable.Range(0, 5).Select(c => Enumerable.Range(0, 5).Select(r => r * 5 + c).ToArray()))
         .Concat(Enumerable.Range(0, 5).Select(b => Enumerable.Range(0, 5).Select(k => (q[25 + b * 10 + k * 2] - '1') * 5 + q[26 + b * 10 + k * 2] - '1').ToArray()))

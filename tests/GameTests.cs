@@ -28,6 +28,9 @@ public class GameTests
         return lines.Chunk(2).Single(pair => pair[0].StartsWith(givens));
     }
 
+    string Question() => Puzzle()[0].Substring(0, 25);
+    static char Wrong(char n) => (char)('1' + (n - '1' + 1) % 5);
+
     int[] Empty() => Enumerable.Range(0, 25).Where(i => Cell(i).IsEnabled).ToArray();
 
     void Play()
@@ -79,12 +82,12 @@ public class GameTests
             if (question[i] != '0') Assert.Equal(Colors.Black, Colour(i));
         }
         // each drawn line joins the centres of two neighbouring cells of one region
-        var region = new int[25];
-        for (int k = 0; k < 25; k++) region[(question[25 + 2 * k] - '1') * 5 + question[26 + 2 * k] - '1'] = k / 5;
+        var regions = DataTests.Groups(question).Skip(10).ToList();
+        int Region(int cell) => regions.FindIndex(r => r.Contains(cell));
         int At(double x, double y) => (int)((y - 92.5) / 65) * 5 + (int)((x - 227.5) / 65);
         var lines = p.Names().Values.OfType<Line>().Where(l => l.Visibility == Visibility.Visible && (l.X1 != l.X2 || l.Y1 != l.Y2)).ToList();
         Assert.Equal(20, lines.Count);
-        Assert.All(lines, l => Assert.Equal(region[At(l.X1, l.Y1)], region[At(l.X2, l.Y2)]));
+        Assert.All(lines, l => Assert.Equal(Region(At(l.X1, l.Y1)), Region(At(l.X2, l.Y2))));
         Assert.Equal("00:00:00", Timer());
     }
 
@@ -129,7 +132,7 @@ public class GameTests
         var answer = Puzzle()[1];
         var empty = Empty();
         int last = empty[^1];
-        foreach (var i in empty) Enter(i, i == last ? (char)('1' + (answer[i] - '1' + 1) % 5) : answer[i]);
+        foreach (var i in empty) Enter(i, i == last ? Wrong(answer[i]) : answer[i]);
         p.Do("wait 1");
         Assert.False(Open("gameover"));
         Enter(last, answer[last]);
@@ -147,9 +150,9 @@ public class GameTests
     {
         Play();
         var answer = Puzzle()[1];
-        int right = Empty()[0], wrong = Empty()[1], empty = Empty()[2], given = Array.FindIndex(Enumerable.Range(0, 25).ToArray(), i => !Cell(i).IsEnabled);
+        int right = Empty()[0], wrong = Empty()[1], empty = Empty()[2], given = Enumerable.Range(0, 25).First(i => !Cell(i).IsEnabled);
         Enter(right, answer[right]);
-        Enter(wrong, (char)('1' + (answer[wrong] - '1' + 1) % 5));
+        Enter(wrong, Wrong(answer[wrong]));
         p.Do("click gcheck");
         Assert.Equal(Colors.Blue, Colour(right));
         Assert.Equal(Colors.Red, Colour(wrong));
@@ -205,7 +208,7 @@ public class GameTests
         p.Do("click gnew");
         Assert.Equal("00:00:00", Timer());
         var fresh = Grid();
-        Assert.Equal(Puzzle()[0].Substring(0, 25), fresh);
+        Assert.Equal(Question(), fresh);
         p.Do("click gundo");
         Assert.Equal(fresh, Grid());
         p.Do("wait 1");
@@ -260,14 +263,14 @@ public class GameTests
         Solve();
         p.Do("click gagain");
         Assert.False(Open("gameover"));
-        Assert.Equal(Puzzle()[0].Substring(0, 25), Grid());
+        Assert.Equal(Question(), Grid());
         Assert.Equal("00:00:00", Timer());
         Solve();
         p.Do("click ghome");
         Assert.False(Open("gameover"));
         Assert.True(Open("startpage"));
         Play();
-        Assert.Equal(Puzzle()[0].Substring(0, 25), Grid());
+        Assert.Equal(Question(), Grid());
     }
 
     [Fact]
@@ -296,6 +299,6 @@ public class GameTests
         finally { Console.SetOut(console); }
         Assert.StartsWith("script: throw new Error(\"Unhandled Error in Silverlight 2 Application Object reference not set", output.ToString());
         Play();
-        Assert.Equal(Puzzle()[0].Substring(0, 25), Grid());
+        Assert.Equal(Question(), Grid());
     }
 }
