@@ -184,6 +184,7 @@ namespace syrilia
                 eque[i] = sr.ReadLine();
                 eans[i] = sr.ReadLine();
             }
+            sr.Close();
         }
         void cleardata()
         {
