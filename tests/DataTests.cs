@@ -26,7 +26,7 @@ public class DataTests
     [Fact]
     public void EveryPuzzleHasOneAnswerThatKeepsTheRules()
     {
-        var sr = new StreamReader(Path.Combine(AppContext.BaseDirectory, "data5i.txt"));
+        using var sr = new StreamReader(Path.Combine(AppContext.BaseDirectory, "data5i.txt"));
         var seen = new HashSet<string>();
         for (int i = 1; i <= 38; i++)
         {
