@@ -248,10 +248,10 @@ namespace syrilia
                 }
                 if(found)
                 {
-                    lines[lcnt].X1 = (double)but[getindex(cblock, ccell)].GetValue(Canvas.LeftProperty) + (double)27.5;
-                    lines[lcnt].X2 = (double)but[getindex(cblock, k)].GetValue(Canvas.LeftProperty) + (double)27.5;
-                    lines[lcnt].Y1 = (double)but[getindex(cblock, ccell)].GetValue(Canvas.TopProperty) + (double)27.5;
-                    lines[lcnt].Y2 = (double)but[getindex(cblock, k)].GetValue(Canvas.TopProperty) + (double)27.5;
+                    lines[lcnt].X1 = (double)but[getindex(cblock, ccell)].GetValue(Canvas.LeftProperty) + 27.5;
+                    lines[lcnt].X2 = (double)but[getindex(cblock, k)].GetValue(Canvas.LeftProperty) + 27.5;
+                    lines[lcnt].Y1 = (double)but[getindex(cblock, ccell)].GetValue(Canvas.TopProperty) + 27.5;
+                    lines[lcnt].Y2 = (double)but[getindex(cblock, k)].GetValue(Canvas.TopProperty) + 27.5;
                     lines[lcnt].Visibility = Visibility.Visible;
                     lcnt++;
                     cnt++;
@@ -448,21 +448,21 @@ namespace syrilia
         {
             number_MouseLeave(sender,e);
             numsel.IsOpen = false;
-            tmp_but.Content = ((sender as Rectangle).Name.Substring(3, 1)).ToString();
+            tmp_but.Content = (sender as Rectangle).Name.Substring(3, 1);
             ptime.Start();
         }
 
         void number_MouseEnter(object sender, MouseEventArgs e)
         {
             img = new ImageBrush();
-            img.ImageSource = new System.Windows.Media.Imaging.BitmapImage(new Uri(((sender as Rectangle).Name.Substring(3, 1)).ToString() + "mo.png", UriKind.Relative));
+            img.ImageSource = new System.Windows.Media.Imaging.BitmapImage(new Uri((sender as Rectangle).Name.Substring(3, 1) + "mo.png", UriKind.Relative));
             (sender as Rectangle).Fill = img;
         }
 
         void number_MouseLeave(object sender, MouseEventArgs e)
         {
             img = new ImageBrush();
-            img.ImageSource = new System.Windows.Media.Imaging.BitmapImage(new Uri(((sender as Rectangle).Name.Substring(3, 1)).ToString() + ".png", UriKind.Relative));
+            img.ImageSource = new System.Windows.Media.Imaging.BitmapImage(new Uri((sender as Rectangle).Name.Substring(3, 1) + ".png", UriKind.Relative));
             (sender as Rectangle).Fill = img;
         }
         void playsound()
