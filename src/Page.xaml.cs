@@ -24,7 +24,7 @@ namespace syrilia
         DispatcherTimer ptime;
         DispatcherTimer clk;
         System.Random rnd;
-        String que,ans, c, cur_num;
+        String que,ans;
         StreamResourceInfo sri;
         StreamReader sr;
         String[,] undo_puzzle; 
@@ -123,7 +123,6 @@ namespace syrilia
             numsel.HorizontalOffset = (double)((sender as Button).GetValue(Canvas.LeftProperty))-32;
             numsel.VerticalOffset = (double)((sender as Button).GetValue(Canvas.TopProperty))-32;
             numsel.IsOpen = true;
-            tmp_but = new Button();
             tmp_but = sender as Button;
             (sender as Button).Content="";
             (sender as Button).Foreground=new SolidColorBrush(Colors.Blue);
